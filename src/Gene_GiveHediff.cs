@@ -56,14 +56,14 @@ namespace GalteBex
             }
 
             // 找到并移除该类型的所有 Hediff
-            var hediff = pawn.health.hediffSet.hediffs
+            var hediffs = pawn.health.hediffSet.hediffs
                 .Where(h => h.def == HediffToGive)
                 .ToList();
 
             // The matches were first copied into a list, because RemoveHediff changes the hediffs
             // collection being scanned. This also removes copies of the condition that came from
             // other sources.
-            foreach (var h in hediff)
+            foreach (var h in hediffs)
             {
                 pawn.health.RemoveHediff(h);
             }
